@@ -1150,13 +1150,15 @@ namespace OBNEFEN
         }
 
         /// <summary>
-        /// Keeps only the latest message text. AddData logs whatever str1 holds when it runs.
+        /// Message event handler from RedasMeter. Invoke hands the text to AddData on the form's
+        /// thread, the way Result hands its result to ZobrazResult.
         /// </summary>
         private void String_Message(string data)
         {
             try
             {
                 str1 = data;
+                this.Invoke(new EventHandler(AddData));
             }
             catch (Exception error)
             {
@@ -1172,8 +1174,22 @@ namespace OBNEFEN
             SaveFile(str1, false);
         }
 
+        /// <summary>
+        /// Appends the line to the communication log FILE_LOG_DATA; smazat clears the log first.
+        /// Nothing is written while the log's path is not known yet.
+        /// </summary>
         private void SaveFile(string str, bool smazat)
         {
+            string soubor = this.str_app_all.str_vyroba.str_zakazka.log_data;
+            if (String.IsNullOrEmpty(soubor)) return;
+            try
+            {
+                if (smazat) File.WriteAllText(soubor, "");
+                if (str.Length > 0) File.AppendAllText(soubor, str + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
