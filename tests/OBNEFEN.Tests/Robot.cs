@@ -156,16 +156,22 @@ namespace OBNEFEN.Tests
         {
             Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Visible);
             if (kroky.Count == 0 || f == null || !kroky.Peek().pripraven(f)) return;
-            try
+            Krok krok = kroky.Dequeue();
+            // Mono holds a timer back while its Tick runs, so the step runs after the Tick: a
+            // window that it opens is answered by the ticks that follow.
+            f.BeginInvoke(new MethodInvoker(() =>
             {
-                kroky.Dequeue().akce(f);
-            }
-            catch (Exception ex)
-            {
-                chyba = ex;
-                kroky.Clear();
-                Application.ExitThread();
-            }
+                try
+                {
+                    krok.akce(f);
+                }
+                catch (Exception ex)
+                {
+                    chyba = ex;
+                    kroky.Clear();
+                    Application.ExitThread();
+                }
+            }));
         }
 
         /// <summary>

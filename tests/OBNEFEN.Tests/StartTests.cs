@@ -3,6 +3,8 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Resources;
+using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 using main_units;
 using Xunit;
@@ -40,6 +42,74 @@ namespace OBNEFEN.Tests
             IniFile ini = new IniFile(Robot.Ini);
             Assert.Equal("1", ini.IniReadValue("APP", "NEW_FORMAT1", ""));
             Assert.Equal("admin", Xml(ini.IniReadValue("APP", "FILE_LOG", "")).SelectSingleNode("MODUL_LOG/LOGIN/user/@name").Value);
+        }
+    
+        [Fact]
+        public void HeselRefusesAWrongPasswordAndLogsTheUserIn()
+        {
+            IniFile ini = Robot.Priprav();
+            TPasw.WriteAdd("jan", "heslo", 2);
+            string titul = null;
+            bool konfigurace = true;
+            Robot robot = new Robot().Login("admin", "tajne", true)
+                .Menu("heselToolStripMenuItem").Login("jan", "spatne").Zprava().Login("jan", "heslo")
+                .Okno<OBNEFEN>(f => { titul = f.Text; konfigurace = Robot.Polozka(f, "konfiguraceToolStripMenuItem").Enabled; },
+                               f => f.Text.Contains("User:jan"));
+            robot.Spust();
+
+            Assert.Equal(new[] { "Wrong user name or password" }, robot.Zpravy);
+            Assert.Contains("User:jan / COM RF", titul);
+            Assert.False(konfigurace);
+            XmlNodeList login = Xml(Robot.Log).SelectNodes("MODUL_LOG/LOGIN/user/@name");
+            Assert.Equal(new[] { "admin", "jan" }, login.Cast<XmlNode>().Select(n => n.Value));
+        }
+
+        [Fact]
+        public void CancelAtTheStartOpensTheWindowWithNoUser()
+        {
+            Robot.Priprav();
+            string titul = null;
+            bool konfigurace = true;
+            new Robot().Okno<DlgHeslaProsta>(f => f.Close())
+                .Okno<OBNEFEN>(f => { titul = f.Text; konfigurace = Robot.Polozka(f, "konfiguraceToolStripMenuItem").Enabled; },
+                               f => f.Text.Contains("COM RF")).Spust();
+
+            Assert.Contains("User: / COM RF", titul);
+            Assert.False(konfigurace);
+            Assert.Equal("ERROR", Xml(Robot.Log).SelectSingleNode("MODUL_LOG/LOGIN/user/@name").Value);
+        }
+
+        [Fact]
+        public void LanguageChosenInTheMenuRelabelsTheMenusAndIsBackAfterARestart()
+        {
+            IniFile ini = Robot.Priprav();
+            string jazyk = null, povely = null;
+            new Robot().Login("admin", "tajne", true).Hlavni(f =>
+            {
+                ToolStripMenuItem polozka = Robot.Polozka(f, "toolStripMenuItemLanguage").DropDownItems.OfType<ToolStripMenuItem>().Last();
+                Robot.Polozka(f, "SouboryMenuItem").Text = "";
+                polozka.PerformClick();
+                jazyk = polozka.Text;
+                povely = Robot.Polozka(f, "SouboryMenuItem").Text;
+            }).Spust();
+            Assert.Equal("&Commands", povely);
+            Assert.Equal(jazyk, CultureInfo.GetCultureInfo(ini.IniReadValue("Language", "actlanguage", "")).DisplayName);
+
+            bool zaskrtnuto = false;
+            new Robot().Login("admin", "tajne", true).Hlavni(f =>
+                zaskrtnuto = Robot.Polozka(f, "toolStripMenuItemLanguage").DropDownItems.OfType<ToolStripMenuItem>().Last().Checked).Spust();
+            Assert.True(zaskrtnuto);
+            ResourceManager rm = new ResourceManager("OBNEFEN.language", typeof(OBNEFEN).Assembly);
+            Assert.Equal("&Povely", rm.GetString("Povely", new CultureInfo("cs-CZ")));
+        }
+
+        [Fact]
+        public void AboutShowsTheVersion()
+        {
+            Robot.Priprav();
+            Robot robot = new Robot().Login("admin", "tajne", true).Menu("radaToolStripMenuItem").Zprava();
+            robot.Spust();
+            Assert.Contains(" ver:1.0.0", robot.Zpravy[0]);
         }
     }
 }
