@@ -14,16 +14,17 @@ namespace main_units
         public enum typ_dlg
         {
             LOGIN,
+            PROGRAMING,
             READ_RF_READ,
             REKONFIGURACE,
             READ_CONFIG,
             RECOVERY,
             ONLY_REKONFIGURACE_WRITE,
-            CALLAVIO112,
-            CALLAVIO112_SERVIS,
-            // Aliases of the device types: the later name is the one that ToString gives.
-            SERVIS = CALLAVIO112,
-            PROGRAMING = CALLAVIO112_SERVIS
+            SERVIS,
+            // The device types sent to the radio share the values of the actions. In this order
+            // ToString gives PROGRAMING, which the XML log records.
+            CALLAVIO112 = SERVIS,
+            CALLAVIO112_SERVIS = PROGRAMING
         }
 
         public enum enum_kody
