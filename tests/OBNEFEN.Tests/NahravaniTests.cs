@@ -7,6 +7,7 @@ using Xunit;
 
 namespace OBNEFEN.Tests
 {
+    [Collection("OBNEFEN")]
     public class NahravaniTests
     {
         private static string Readout(string adresa)

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace OBNEFEN.Tests
 {
+    [Collection("OBNEFEN")]
     public class NastaveniTests
     {
         private static void Uzivatel(Form f, string user, string pasw, int uroven, string tlacitko)

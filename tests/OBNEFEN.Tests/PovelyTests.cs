@@ -5,6 +5,7 @@ using Xunit;
 
 namespace OBNEFEN.Tests
 {
+    [Collection("OBNEFEN")]
     public class PovelyTests
     {
         [Fact]

@@ -9,10 +9,36 @@ using main_units;
 using TORBEREN_Moznosti;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace OBNEFEN.Tests
 {
+    /// <summary>
+    /// The tests run the program on this machine's own installation: its folder and the default
+    /// log and result files are put aside for the tests and brought back after them.
+    /// </summary>
+    [CollectionDefinition("OBNEFEN")]
+    public class Instalace : ICollectionFixture<Instalace>, IDisposable
+    {
+        private static readonly string[] cesty = { Path.GetDirectoryName(Robot.Ini), Moznosti.GetTempDir() + "log.xml", Moznosti.GetTempDir() + "result_vc.csv" };
+
+        public Instalace()
+        {
+            foreach (string cesta in cesty) Presun(cesta, cesta + ".pred-testy");
+        }
+
+        public void Dispose()
+        {
+            foreach (string cesta in cesty) Presun(cesta + ".pred-testy", cesta);
+        }
+
+        private static void Presun(string odkud, string kam)
+        {
+            if (Directory.Exists(kam)) Directory.Delete(kam, true);
+            if (File.Exists(kam)) File.Delete(kam);
+            if (Directory.Exists(odkud)) Directory.Move(odkud, kam);
+            if (File.Exists(odkud)) File.Move(odkud, kam);
+        }
+    }
+
     /// <summary>
     /// Starts OBNEFEN at Program.Main on a thread of its own and answers its windows in turn, as a
     /// user would: each step waits until the newest open window is the one it expects, then acts

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace OBNEFEN.Tests
 {
+    [Collection("OBNEFEN")]
     public class StartTests
     {
         private static XmlDocument Xml(string file)

@@ -15,6 +15,7 @@ namespace OBNEFEN.Tests
     /// <summary>
     /// The public calls of vyrobaXml and the console calls of CLanguage.
     /// </summary>
+    [Collection("OBNEFEN")]
     public class VerejnaVolaniTests
     {
         private static readonly string Soubor = Path.Combine(Path.GetTempPath(), "obnefen-vyroba.xml");
