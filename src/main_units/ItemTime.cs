@@ -21,7 +21,7 @@ namespace main_units
         {
             int y = 12;
             Text = cLanguage.getCultureString("Nastaveni_casu");
-            Knihovna.PridejRadek(this, cLanguage.getCultureString("Datum_cas") + " (" + format + ")", txtCas, ref y);
+            Knihovna.PridejRadek(this, cLanguage.getCultureString("Datum_cas"), txtCas, ref y);
             Knihovna.PridejTlacitka(this, "OK", cLanguage.getCultureString("Zrusit"), y).Click += new EventHandler(btnOk_Click);
             Load += new EventHandler(ItemTime_Load);
         }
