@@ -85,5 +85,26 @@ namespace OBNEFEN.Tests
             Assert.Equal("0", ini.IniReadValue("APP", "WRITTING_TYPWTR", ""));
             Assert.StartsWith("01FF018303", ini.IniReadValue("APP", "FILE_DATA_CFG", ""));
         }
+    
+        [Fact]
+        public void ConfigurationDataThatIsNotHexOrOutOfRangeIsRefused()
+        {
+            IniFile ini = Robot.Priprav();
+            ini.IniWriteValue("APP", "WRITTING_CONFIG", "1");
+            bool otevreno = false;
+            Robot robot = new Robot().Login("admin", "tajne", true).Menu("konfiguraceToolStripMenuItem").Okno<Configuration>(f =>
+            {
+                f.Controls.OfType<TextBox>().First().Text = "XY" + Knihovna.IMPL_CFG_DATA.Substring(2);
+                ((Button)f.AcceptButton).PerformClick();
+                otevreno = f.Visible;
+                // Hod_od 24 switches the RF window neither on nor off.
+                f.Controls.OfType<TextBox>().First().Text = Knihovna.IMPL_CFG_DATA.Substring(0, 44) + "18" + Knihovna.IMPL_CFG_DATA.Substring(46);
+                ((Button)f.AcceptButton).PerformClick();
+            }).Zprava().Zprava();
+            robot.Spust();
+
+            Assert.True(otevreno);
+            Assert.Equal(new[] { "Invalid configuration data", "The RF communication window is out of range" }, robot.Zpravy);
+        }
     }
 }
