@@ -140,7 +140,6 @@ namespace OBNEFEN
                 mainData.str_rfcomwindow.Mesic_1_od, mainData.str_rfcomwindow.Mesic_1_do, mainData.str_rfcomwindow.Mesic_2_od, mainData.str_rfcomwindow.Mesic_2_do));
             if (chkReinicializace.Checked) PridejPovel(RedasMeter.eCommand.MOD, "01", "");
 
-            // A part that is not sent counts as done; a part that is sent is OK once it succeeds.
             str_xml_record = new Knihovna.STR_XML_RECORD();
             str_xml_record.akce = Knihovna.typ_dlg.PROGRAMING;
             str_xml_record.RF_adresa = str_app_all.rf_adresa.ToString();
@@ -149,11 +148,8 @@ namespace OBNEFEN
             str_xml_record.nahrat_cfg = nahravat.nahravat_cfg;
             str_xml_record.data_cfg = data_cfg;
             str_xml_record.reinicializace = chkReinicializace.Checked;
-            str_xml_record.result.rewn = Knihovna.enum_kody.ERROR;
-            str_xml_record.result.setcon = nahravat.nahravat_spotrebu ? Knihovna.enum_kody.ERROR : Knihovna.enum_kody.OK;
-            str_xml_record.result.cfg = povely.Exists(p => p.param1 != "VC" && p.param1 != "SPOTREBA" && p.command == RedasMeter.eCommand.WRITE)
-                ? Knihovna.enum_kody.ERROR : Knihovna.enum_kody.OK;
-            str_xml_record.result.reinicializace = chkReinicializace.Checked ? Knihovna.enum_kody.ERROR : Knihovna.enum_kody.OK;
+            // A part that is not sent counts as done (OK); a part that is sent is OK once it succeeds.
+            for (krok = 0; krok < povely.Count; krok++) NastavVysledek(Knihovna.enum_kody.ERROR);
             str_xml_record.pasw = str_app_all.str_pasw_uroven;
             str_xml_record.cas_datum_vyvolani_akce = DateTime.Now;
 
