@@ -82,11 +82,9 @@ namespace OBNEFEN
                 IniFile iniFile = new IniFile(nameFile);
                 sekupeni_povelu = new System.Collections.ArrayList();
 
-                this.str_app_all.com_timeout = RetTimeout(int.Parse(iniFile.IniReadValue("COM", "COM_TIMEOUT", "1")));
-                max_doba = new DateTime(2017, 9, 11);
-
                 // xml and cLanguage must exist before InitStrAppAll below, because UpdateStrApp
-                // calls xml.SetSouborXml and shows localized messages.
+                // calls xml.SetSouborXml and shows localized messages, and before COM_TIMEOUT is
+                // read, because finally and the window need them when that is no number.
                 xml = new vyrobaXml("");
                 this.Redas = new RedasMeter();
                 SaveFile("", true);
@@ -97,6 +95,9 @@ namespace OBNEFEN
                 cLanguage = new CLanguage(rm, actlanguage, toolStripMenuItemLanguage);
                 cLanguage.MessageEvent += new CLanguage.StringDelegat(MessageLanguage_action);
                 setLanguge();
+
+                this.str_app_all.com_timeout = RetTimeout(int.Parse(iniFile.IniReadValue("COM", "COM_TIMEOUT", "1")));
+                max_doba = new DateTime(2017, 9, 11);
                 sekupeni_povelu = new System.Collections.ArrayList();
                 // Resets WakeUp before InitStrAppAll reads it, so every start uses the normal
                 // wake-up.

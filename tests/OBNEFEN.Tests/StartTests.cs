@@ -66,6 +66,18 @@ namespace OBNEFEN.Tests
         }
 
         [Fact]
+        public void ATimeOutThatIsNoNumberIsShownAndTheWindowStillOpens()
+        {
+            Robot.Priprav().IniWriteValue("COM", "COM_TIMEOUT", "abc");
+            string titul = null;
+            Robot robot = new Robot().Zprava().Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("COM RF"));
+            robot.Spust();
+
+            Assert.Single(robot.Zpravy);
+            Assert.Contains("User: / COM RF", titul);
+        }
+
+        [Fact]
         public void CancelAtTheStartOpensTheWindowWithNoUser()
         {
             Robot.Priprav();
