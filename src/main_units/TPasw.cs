@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Collections;
+using System.Security.Cryptography;
+using System.Text;
 
 
 namespace main_units
@@ -25,6 +27,9 @@ namespace main_units
 	private const int  delka_pasw		=20;
 	private const int  delka_uroven	    =1;
 	private const int  delka_celkam		=delka_users+delka_pasw+delka_uroven;
+	// A password is stored as "$" and its PBKDF2 hash, salted with the user name.
+	private const string znacka_hash	="$";
+	private const int  pocet_iteraci	=50000;
 		
 	public  static string	file;
 			
@@ -69,6 +74,7 @@ namespace main_units
                     fs.Read(table, 0, table.Length);
                 int polozka_tbl = polozka * delka_celkam + delka_users;
                 int pasw_pos = 0;
+                pasw = HashPasw(user, pasw);
 
                 while (polozka_tbl < polozka * delka_celkam + delka_users + delka_pasw)
                 {
@@ -126,8 +132,10 @@ namespace main_units
                 for (int i = 0; i < newTable.Length; i++) newTable[i] = 0;
                 int array_meze = 0;
                 int j = 0;
-                while ((array_meze < user.Length) && (array_meze < delka_users)) {
-                    newTable[array_meze] = (byte)user[j];
+                byte[] jmeno = Encoding.UTF8.GetBytes(user);
+                pasw = HashPasw(user, pasw);
+                while ((array_meze < jmeno.Length) && (array_meze < delka_users)) {
+                    newTable[array_meze] = jmeno[j];
                     array_meze++;
                     j++;
                 }
@@ -151,6 +159,10 @@ namespace main_units
             return true;
         }
         
+        /// <summary>
+        /// pasw is the password as the file holds it: SpustDlgHesel leaves it so after the
+        /// administrator's login.
+        /// </summary>
         public static bool IsPaswSpravce(string pasw, string user)
         {
             ArrayList list_users = new ArrayList(), list_pasw = new ArrayList(), list_uroven = new ArrayList();
@@ -228,7 +240,8 @@ namespace main_units
                     {
                         us = new string((char[])list_pasw[i]);
                         us = StrBezNul(us);
-                        if (us == pasw)
+                        // A record written before the passwords were hashed holds the password itself.
+                        if (us == (us.StartsWith(znacka_hash) ? HashPasw(user, pasw) : pasw))
                         {
                             uroven = (byte)list_uroven[i];
                             polozka = i;
@@ -246,6 +259,11 @@ namespace main_units
                 return typ_dlg.TYP_ERROR;
             }
             return TPasw.typ_dlg.TYP_ERROR;
+		}
+		private static string HashPasw(string user, string pasw)
+		{
+			using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(pasw, Encoding.UTF8.GetBytes(user.PadRight(delka_users)), pocet_iteraci, HashAlgorithmName.SHA256))
+				return znacka_hash + Convert.ToBase64String(kdf.GetBytes(15)).Substring(0, delka_pasw - znacka_hash.Length);
 		}
 		public static string StrBezNul(string str)
 		{
@@ -279,9 +297,17 @@ namespace main_units
                 {
                     name = new char[delka_users];
                     pasw = new char[delka_pasw];
-                    for (int j = i, k = 0; j < i + delka_users; j++, k++)
+                    try
                     {
-                        name[k] = (char)table[j];
+                        name = new UTF8Encoding(false, true).GetChars(table, i, delka_users);
+                    }
+                    catch (ArgumentException)
+                    {
+                        // A name written before the names were kept in UTF-8 has a byte a character.
+                        for (int j = i, k = 0; j < i + delka_users; j++, k++)
+                        {
+                            name[k] = (char)table[j];
+                        }
                     }
                     list_users.Add(name);
 

@@ -26,23 +26,23 @@ namespace OBNEFEN.Tests
             string titul = null;
             Robot robot = new Robot().Okno<DlgHeslaProsta>(f => Robot.Vypln(f, "admin", "tajne")).Okno<DlgPasw>(f =>
             {
-                Uzivatel(f, "petr", "p1", 2, "Add");
+                Uzivatel(f, "Jiří", "p1", 2, "Add");
                 Uzivatel(f, "eva", "e1", 3, "Add");
-                Uzivatel(f, "petr", "p2", 5, "Change");
-                Uzivatel(f, "petr", "", 6, "Change");
+                Uzivatel(f, "Jiří", "Příliš žluťoučký kůň!", 5, "Change");
+                Uzivatel(f, "Jiří", "", 6, "Change");
                 Uzivatel(f, "eva", "", 3, "Delete");
                 Uzivatel(f, "admin", "", 4, "Delete");
                 seznam = Robot.Seznam(f);
                 f.Close();
             }).Zprava()
-              .Menu("heselToolStripMenuItem").Login("petr", "p1").Zprava().Login("petr", "p2")
-              .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("User:petr"));
+              .Menu("heselToolStripMenuItem").Login("Jiří", "p1").Zprava().Login("Jiří", "Příliš žluťoučký kůň!")
+              .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("User:Jiří"));
             robot.Spust();
 
-            Assert.Equal(new[] { "admin\t4", "petr\t6" }, seznam);
+            Assert.Equal(new[] { "admin\t4", "Jiří\t6" }, seznam);
             // Deleting the administrator's first record fails.
             Assert.Equal(new[] { "The operation failed", "Wrong user name or password" }, robot.Zpravy);
-            Assert.Contains("User:petr / COM RF", titul);
+            Assert.Contains("User:Jiří / COM RF", titul);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Resources;
+using System.Text;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -39,7 +40,7 @@ namespace OBNEFEN.Tests
             new TPasw(Robot.Pasw);
             ArrayList users = new ArrayList(), pasw = new ArrayList(), uroven = new ArrayList();
             Assert.Equal(TPasw.typ_dlg.TYP_SPRAVCE, TPasw.GetListUsers(ref users, ref pasw, ref uroven));
-            Assert.True(TPasw.IsPaswSpravce("tajne", "admin"));
+            Assert.DoesNotContain("tajne", File.ReadAllText(Robot.Pasw));
             IniFile ini = new IniFile(Robot.Ini);
             Assert.Equal("1", ini.IniReadValue("APP", "NEW_FORMAT1", ""));
             Assert.Equal("admin", Xml(ini.IniReadValue("APP", "FILE_LOG", "")).SelectSingleNode("MODUL_LOG/LOGIN/user/@name").Value);
@@ -63,6 +64,23 @@ namespace OBNEFEN.Tests
             Assert.False(konfigurace);
             XmlNodeList login = Xml(Robot.Log).SelectNodes("MODUL_LOG/LOGIN/user/@name");
             Assert.Equal(new[] { "admin", "jan" }, login.Cast<XmlNode>().Select(n => n.Value));
+        }
+
+        [Fact]
+        public void AUserOfAnOlderPasswordFileLogsIn()
+        {
+            Robot.Priprav();
+            // The name a byte a character and the password as it was typed.
+            byte[] zaznam = new byte[51];
+            Encoding.GetEncoding(28591).GetBytes("Václav").CopyTo(zaznam, 0);
+            Encoding.ASCII.GetBytes("tajne").CopyTo(zaznam, 30);
+            zaznam[50] = 4;
+            File.WriteAllBytes(Robot.Pasw, zaznam);
+            string titul = null;
+            new Robot().Login("Václav", "tajne", true)
+                .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("COM RF")).Spust();
+
+            Assert.Contains("User:Václav[administrator] / COM RF", titul);
         }
 
         [Fact]
