@@ -28,6 +28,7 @@ namespace Ralrefen
         {
             string err;
             int x;
+            XmlTextWriter writer = null;
 
             try
             {
@@ -39,7 +40,7 @@ namespace Ralrefen
                 {
                     File.Delete(file);
                 }
-                XmlTextWriter writer = new XmlTextWriter(file, Encoding.UTF8);
+                writer = new XmlTextWriter(file, Encoding.UTF8);
 
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartDocument();
@@ -87,6 +88,11 @@ namespace Ralrefen
                 MessageBox.Show(ex.Message);
                 return false;
             }
+            finally
+            {
+                // Also on a status without a colon or an error, so that the file is not left open.
+                if (writer != null) writer.Close();
+            }
             return true;
         }
 
@@ -94,6 +100,7 @@ namespace Ralrefen
         {
             string err;
             int x;
+            XmlTextWriter writer = null;
 
             try
             {
@@ -105,7 +112,7 @@ namespace Ralrefen
                 {
                     File.Delete(file);
                 }
-                XmlTextWriter writer = new XmlTextWriter(file, Encoding.UTF8);
+                writer = new XmlTextWriter(file, Encoding.UTF8);
 
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartDocument();
@@ -159,6 +166,11 @@ namespace Ralrefen
             {
                 MessageBox.Show(ex.Message);
                 return false;
+            }
+            finally
+            {
+                // Also on a status without a colon or an error, so that the file is not left open.
+                if (writer != null) writer.Close();
             }
             return true;
         }
@@ -692,7 +704,7 @@ namespace Ralrefen
 
         private bool SetNewLog(string device,string user)
         {
-            XmlTextWriter writer;
+            XmlTextWriter writer = null;
             
             try
             {
@@ -748,6 +760,10 @@ namespace Ralrefen
             {
                 MessageBox.Show(ex.Message);
                 return false;
+            }
+            finally
+            {
+                if (writer != null) writer.Close();
             }
             return true;
         }
