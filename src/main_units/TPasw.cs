@@ -160,8 +160,8 @@ namespace main_units
         }
         
         /// <summary>
-        /// pasw is the password as the file holds it: SpustDlgHesel leaves it so after the
-        /// administrator's login.
+        /// pasw is the typed password or the password as the file holds it: SpustDlgHesel
+        /// leaves the stored form after the administrator's login.
         /// </summary>
         public static bool IsPaswSpravce(string pasw, string user)
         {
@@ -175,7 +175,7 @@ namespace main_units
                 if (us != user) return false;
                 us = new string((char[])list_pasw[0]);
                 us = StrBezNul(us);
-                if (us != pasw) return false;
+                if (us != pasw && us != HashPasw(user, pasw)) return false;
             }
             catch (Exception ex)
             {

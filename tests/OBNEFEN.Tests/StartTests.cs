@@ -30,8 +30,8 @@ namespace OBNEFEN.Tests
             Robot robot = new Robot().Zprava().Zprava()
                 .Login("admin", "tajne", true)
                 .Zprava()
-                // The timer writes the title a second after the window opens.
-                .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("COM RF"));
+                // The timer writes the title every second; wait for one written after the login.
+                .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("User:admin"));
             robot.Spust();
 
             Assert.Contains("The result file (CSV) was set to", robot.Zpravy[0]);
@@ -78,7 +78,7 @@ namespace OBNEFEN.Tests
             File.WriteAllBytes(Robot.Pasw, zaznam);
             string titul = null;
             new Robot().Login("Václav", "tajne", true)
-                .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("COM RF")).Spust();
+                .Okno<OBNEFEN>(f => titul = f.Text, f => f.Text.Contains("User:Václav")).Spust();
 
             Assert.Contains("User:Václav[administrator] / COM RF", titul);
         }
