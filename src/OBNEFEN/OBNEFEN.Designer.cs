@@ -24,12 +24,12 @@ namespace OBNEFEN
             this.nastaveníToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.prostředíToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.heselToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.SouboryMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.mnSetTime2 = new System.Windows.Forms.ToolStripMenuItem();
+            this.PovelyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.mnSetTime = new System.Windows.Forms.ToolStripMenuItem();
             this.mnReadout = new System.Windows.Forms.ToolStripMenuItem();
             this.mnMeasure = new System.Windows.Forms.ToolStripMenuItem();
             this.mnReInicializacion = new System.Windows.Forms.ToolStripMenuItem();
-            this.mnSetTime = new System.Windows.Forms.ToolStripSeparator();
+            this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.nahráváníToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.konfiguraceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -45,7 +45,7 @@ namespace OBNEFEN
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.radaToolStripMenuItem,
             this.nastaveníToolStripMenuItem,
-            this.SouboryMenuItem,
+            this.PovelyMenuItem,
             this.nahráváníToolStripMenuItem,
             this.konfiguraceToolStripMenuItem,
             this.toolStripMenuItemLanguage});
@@ -90,26 +90,26 @@ namespace OBNEFEN
             this.heselToolStripMenuItem.Text = "&Hesel...";
             this.heselToolStripMenuItem.Click += new System.EventHandler(this.heselToolStripMenuItem_Click);
             // 
-            // SouboryMenuItem
+            // PovelyMenuItem
             // 
-            this.SouboryMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.mnSetTime2,
+            this.PovelyMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.mnSetTime,
             this.mnReadout,
             this.mnMeasure,
             this.mnReInicializacion,
-            this.mnSetTime,
+            this.toolStripSeparator1,
             this.exitToolStripMenuItem});
-            this.SouboryMenuItem.Name = "SouboryMenuItem";
-            this.SouboryMenuItem.Size = new System.Drawing.Size(54, 20);
-            this.SouboryMenuItem.Text = "&Povely";
-            this.SouboryMenuItem.Click += new System.EventHandler(this.SouboryMenuItem_Click);
+            this.PovelyMenuItem.Name = "PovelyMenuItem";
+            this.PovelyMenuItem.Size = new System.Drawing.Size(54, 20);
+            this.PovelyMenuItem.Text = "&Povely";
+            this.PovelyMenuItem.Click += new System.EventHandler(this.PovelyMenuItem_Click);
             // 
-            // mnSetTime2
+            // mnSetTime
             // 
-            this.mnSetTime2.Name = "mnSetTime2";
-            this.mnSetTime2.Size = new System.Drawing.Size(162, 22);
-            this.mnSetTime2.Text = "Nastavení času...";
-            this.mnSetTime2.Click += new System.EventHandler(this.mnSetTime2_Click);
+            this.mnSetTime.Name = "mnSetTime";
+            this.mnSetTime.Size = new System.Drawing.Size(162, 22);
+            this.mnSetTime.Text = "Nastavení času...";
+            this.mnSetTime.Click += new System.EventHandler(this.mnSetTime_Click);
             // 
             // mnReadout
             // 
@@ -132,10 +132,10 @@ namespace OBNEFEN
             this.mnReInicializacion.Text = "Reinicializace...";
             this.mnReInicializacion.Click += new System.EventHandler(this.mnReInicializacion_Click);
             // 
-            // mnSetTime
+            // toolStripSeparator1
             // 
-            this.mnSetTime.Name = "mnSetTime";
-            this.mnSetTime.Size = new System.Drawing.Size(159, 6);
+            this.toolStripSeparator1.Name = "toolStripSeparator1";
+            this.toolStripSeparator1.Size = new System.Drawing.Size(159, 6);
             // 
             // exitToolStripMenuItem
             // 
@@ -224,15 +224,15 @@ namespace OBNEFEN
         private System.Windows.Forms.ToolStripMenuItem nastaveníToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem prostředíToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem heselToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem SouboryMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem PovelyMenuItem;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.Timer timer1_1000;
         private System.Windows.Forms.ToolStripMenuItem nahráváníToolStripMenuItem;
         private System.Windows.Forms.OpenFileDialog openFileDialog1;
-        private System.Windows.Forms.ToolStripMenuItem mnSetTime2;
+        private System.Windows.Forms.ToolStripMenuItem mnSetTime;
         private System.Windows.Forms.ToolStripMenuItem mnReadout;
         private System.Windows.Forms.ToolStripMenuItem mnMeasure;
-        private System.Windows.Forms.ToolStripSeparator mnSetTime;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripMenuItem mnReInicializacion;
         private System.Windows.Forms.ListBox listBox1;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemLanguage;

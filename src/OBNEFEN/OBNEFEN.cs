@@ -274,14 +274,14 @@ namespace OBNEFEN
             toolStripMenuItemLanguage.Text = cLanguage.getCultureString("toolStripMenuItemLanguage");
             exitToolStripMenuItem.Text = cLanguage.getCultureString("Konec");
             nastaveníToolStripMenuItem.Text = cLanguage.getCultureString("Nastaveni");
-            SouboryMenuItem.Text = cLanguage.getCultureString("Povely");
+            PovelyMenuItem.Text = cLanguage.getCultureString("Povely");
             heselToolStripMenuItem.Text = cLanguage.getCultureString("Hesel");
             nahráváníToolStripMenuItem.Text = cLanguage.getCultureString("Nahravani");
             konfiguraceToolStripMenuItem.Text = cLanguage.getCultureString("Konfigurace");
             mnMeasure.Text = cLanguage.getCultureString("Mereni_vykonu");
             mnReadout.Text = cLanguage.getCultureString("Odecet");
             mnReInicializacion.Text = cLanguage.getCultureString("Reinicializace");
-            mnSetTime2.Text = cLanguage.getCultureString("Nastaveni_casu");
+            mnSetTime.Text = cLanguage.getCultureString("Nastaveni_casu");
             prostředíToolStripMenuItem.Text = cLanguage.getCultureString("Prostredi");
             radaToolStripMenuItem.Text = cLanguage.getCultureString("O_programu");
         }
@@ -798,7 +798,7 @@ namespace OBNEFEN
             }
         }
 
-        private void mnSetTime2_Click(object sender, EventArgs e)
+        private void mnSetTime_Click(object sender, EventArgs e)
         {
             Form p1 = null;
             ItemTime p2 = null;
@@ -1136,7 +1136,7 @@ namespace OBNEFEN
                     this.Cursor = cursor_bak;
                 }
             }
-            mnSetTime2.Enabled = enabled;
+            mnSetTime.Enabled = enabled;
             mnReadout.Enabled = enabled;
             mnMeasure.Enabled = enabled;
             mnReInicializacion.Enabled = enabled;
@@ -1476,7 +1476,7 @@ namespace OBNEFEN
 
         #endregion PrivateMetod
 
-        private void SouboryMenuItem_Click(object sender, EventArgs e)
+        private void PovelyMenuItem_Click(object sender, EventArgs e)
         {
         }
 

@@ -14,7 +14,7 @@ namespace OBNEFEN.Tests
             Robot.Priprav();
             string[] seznam = null;
             Robot robot = new Robot().Login("admin", "tajne", true)
-                .Povel("mnSetTime2", "26").Okno<ItemTime>(f => Robot.Vypln(f, "2026-01-02 03:04:05")).Zprava()
+                .Povel("mnSetTime", "26").Okno<ItemTime>(f => Robot.Vypln(f, "2026-01-02 03:04:05")).Zprava()
                 .Povel("mnReadout", "26").Zprava()
                 .Hlavni(f => seznam = Robot.Seznam(f));
             robot.Spust();
@@ -56,7 +56,7 @@ namespace OBNEFEN.Tests
                 .Povel("mnReadout", "1").Zprava()
                 .Povel("mnReadout", "").Zprava()
                 .Povel("mnReInicializacion", "4294967296").Zprava()
-                .Povel("mnSetTime2", "26").Okno<ItemTime>(f => Robot.Vypln(f, "2026-02-30 10:00:00")).Zprava();
+                .Povel("mnSetTime", "26").Okno<ItemTime>(f => Robot.Vypln(f, "2026-02-30 10:00:00")).Zprava();
             robot.Spust();
 
             Assert.Equal("The command failed after all retries[READ]", robot.Zpravy[0]);

@@ -118,10 +118,10 @@ namespace OBNEFEN.Tests
             new Robot().Login("admin", "tajne", true).Hlavni(f =>
             {
                 ToolStripMenuItem polozka = Robot.Polozka(f, "toolStripMenuItemLanguage").DropDownItems.OfType<ToolStripMenuItem>().Last();
-                Robot.Polozka(f, "SouboryMenuItem").Text = "";
+                Robot.Polozka(f, "PovelyMenuItem").Text = "";
                 polozka.PerformClick();
                 jazyk = polozka.Text;
-                povely = Robot.Polozka(f, "SouboryMenuItem").Text;
+                povely = Robot.Polozka(f, "PovelyMenuItem").Text;
             }).Spust();
             Assert.Equal("&Commands", povely);
             Assert.Equal(jazyk, CultureInfo.GetCultureInfo(ini.IniReadValue("Language", "actlanguage", "")).DisplayName);
