@@ -50,7 +50,7 @@ namespace OBNEFEN
 
         private System.Windows.Forms.Cursor cursor_bak = null;
 
-        private string str1 = String.Empty;
+        private string str_message = String.Empty;
 
         private RedasMeter Redas;
 
@@ -1158,7 +1158,7 @@ namespace OBNEFEN
         {
             try
             {
-                str1 = data;
+                str_message = data;
                 this.Invoke(new EventHandler(AddData));
             }
             catch (Exception error)
@@ -1170,9 +1170,9 @@ namespace OBNEFEN
         public void AddData(object s, System.EventArgs e)
         {
             // "hh" is a 12-hour clock without AM/PM, unlike the 24-hour file names.
-            listBox1.Items.Add(DateTime.Now.ToString("hh:mm:ss") + " - " + str1);
+            listBox1.Items.Add(DateTime.Now.ToString("hh:mm:ss") + " - " + str_message);
             this.listBox1.SelectedIndex = listBox1.Items.Count - 1;
-            SaveFile(str1, false);
+            SaveFile(str_message, false);
         }
 
         /// <summary>
@@ -1230,7 +1230,7 @@ namespace OBNEFEN
                 return;
             }
 
-            String data2 = "";
+            String mozne_chyby_usb = "";
             try
             {
                 // On success the retry counter is cleared before dispatch, so each command in a
@@ -1349,10 +1349,10 @@ namespace OBNEFEN
                         // last error codes are -1, a USB hint is added to the message.
                         if (str_result.intLastResultError == -1 && str_result.intLastResultReturn == -1)
                         {
-                            data2 = cLanguage.getCultureString("Mozne_chyby_usb");
+                            mozne_chyby_usb = cLanguage.getCultureString("Mozne_chyby_usb");
                         }
-                        MessageBox.Show(cLanguage.getCultureString("Chyba_komunikace") + data2);
-                        AddText(cLanguage.getCultureString("Chyba_komunikace") + data2, false);
+                        MessageBox.Show(cLanguage.getCultureString("Chyba_komunikace") + mozne_chyby_usb);
+                        AddText(cLanguage.getCultureString("Chyba_komunikace") + mozne_chyby_usb, false);
                         return;
                     }
                     // Below the retry limit, STATUS, RESET, READ, MOD and SET_TIME wait one

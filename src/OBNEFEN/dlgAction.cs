@@ -32,7 +32,7 @@ namespace OBNEFEN
         private List<RedasMeter.STR_PARAM> povely = new List<RedasMeter.STR_PARAM>();
         private int krok = 0;
         private int pocet_pruchodu = 0;
-        private string str1 = "";
+        private string str_message = "";
 
         private TextBox txtAdresa = new TextBox();
         private TextBox txtVC = new TextBox();
@@ -186,7 +186,7 @@ namespace OBNEFEN
         {
             try
             {
-                str1 = data;
+                str_message = data;
                 Invoke(new EventHandler(AddData));
             }
             catch (Exception)
@@ -196,7 +196,7 @@ namespace OBNEFEN
 
         private void AddData(object s, EventArgs e)
         {
-            AddText(DateTime.Now.ToString("HH:mm:ss") + " - " + str1);
+            AddText(DateTime.Now.ToString("HH:mm:ss") + " - " + str_message);
         }
 
         private void Result(RedasMeter.STR_RESULT data)
