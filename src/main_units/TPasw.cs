@@ -33,9 +33,9 @@ namespace main_units
 		
 	public  static string	file;
 			
-		public TPasw(string INIPath)
+		public TPasw(string soubor)
 		{
-		   	file  = INIPath;
+		   	file  = soubor;
 		}
 
         public static bool EditWrite(string user, byte uroven)
