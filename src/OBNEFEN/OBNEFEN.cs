@@ -160,13 +160,13 @@ namespace OBNEFEN
 
         private void nahráváníToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Form p = null;
+            dlgAction p = null;
             try
             {
                 if (!IsValidateAction(false)) return;
 
                 p = new dlgAction(cLanguage);
-                ((dlgAction)p).SetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
+                p.SetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
                 // GetFC in finally copies the dialog state back even when the dialog is cancelled.
                 if (p.ShowDialog() == DialogResult.Cancel) { return; }
             }
@@ -174,7 +174,7 @@ namespace OBNEFEN
             {
                 if (p != null)
                 {
-                    ((dlgAction)p).GetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
+                    p.GetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
                     p.Dispose();
                 }
             }
@@ -240,13 +240,13 @@ namespace OBNEFEN
 
         private void prostředíToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Form p = null;
+            Moznosti p = null;
             bool spravce = false;
             try
             {
                 spravce = TPasw.IsPaswSpravce(this.str_app_all.str_pasw_uroven.str_pasw.pasw, this.str_app_all.str_pasw_uroven.str_pasw.user);
                 p = new Moznosti(cLanguage);
-                ((Moznosti)p).SetSpravce(spravce);
+                p.SetSpravce(spravce);
                 if (p.ShowDialog() == DialogResult.Cancel) return;
                 UpdateStrApp(ref str_app_all);
                 // The options dialog may change the INI, so settings and configuration data are
@@ -734,17 +734,17 @@ namespace OBNEFEN
 
         private void mnReInicializacion_Click(object sender, EventArgs e)
         {
-            Form p1 = null;
+            EditBox p1 = null;
             try
             {
                 p1 = new EditBox();
                 SaveFile(cLanguage.getCultureString("Reinicializace"), false);
-                ((EditBox)p1).SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
+                p1.SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
                 if (p1.ShowDialog() == DialogResult.Cancel) { return; }
                 Abort = false;
                 listBox1.Visible = true;
                 this.AddText(cLanguage.getCultureString("Inicializace_programu"), true);
-                string adresa = ((EditBox)p1).RetCislo();
+                string adresa = p1.RetCislo();
 
                 // A non-numeric or negative address makes Parse throw. The exception is reported
                 // by the catch below.
@@ -768,17 +768,17 @@ namespace OBNEFEN
 
         private void mnMeasure_Click(object sender, EventArgs e)
         {
-            Form p1 = null;
+            EditBox p1 = null;
             try
             {
                 p1 = new EditBox();
                 SaveFile("Mereni vykonu...", false);
-                ((EditBox)p1).SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
+                p1.SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
                 if (p1.ShowDialog() == DialogResult.Cancel) { return; }
                 Abort = false;
                 listBox1.Visible = true;
                 this.AddText(cLanguage.getCultureString("Inicializace_programu"), true);
-                string adresa = ((EditBox)p1).RetCislo();
+                string adresa = p1.RetCislo();
 
                 this.str_app_all.rf_adresa = UInt64.Parse(adresa);
 
@@ -800,14 +800,14 @@ namespace OBNEFEN
 
         private void mnSetTime_Click(object sender, EventArgs e)
         {
-            Form p1 = null;
+            EditBox p1 = null;
             ItemTime p2 = null;
             try
             {
                 SaveFile("Nastaveni casu...", false);
 
                 p1 = new EditBox();
-                ((EditBox)p1).SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
+                p1.SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
                 if (p1.ShowDialog() == DialogResult.Cancel) { return; }
                 Abort = false;
                 p2 = new ItemTime(cLanguage);
@@ -822,7 +822,7 @@ namespace OBNEFEN
                 }
                 listBox1.Visible = true;
                 this.AddText(cLanguage.getCultureString("Inicializace_programu"), true);
-                string adresa = ((EditBox)p1).RetCislo();
+                string adresa = p1.RetCislo();
 
                 this.str_app_all.rf_adresa = UInt64.Parse(adresa);
 
@@ -847,16 +847,16 @@ namespace OBNEFEN
 
         private void mnReadout_Click(object sender, EventArgs e)
         {
-            Form p1 = null;
+            EditBox p1 = null;
             try
             {
                 p1 = new EditBox();
                 SaveFile(cLanguage.getCultureString("Odecet2"), false);
-                ((EditBox)p1).SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
+                p1.SetEnvironment(typ_dlg_edit.TYP_RF, cLanguage);
                 if (p1.ShowDialog() == DialogResult.Cancel) { return; }
                 listBox1.Visible = true;
                 this.AddText(cLanguage.getCultureString("Inicializace_programu"), true);
-                string adresa = ((EditBox)p1).RetCislo();
+                string adresa = p1.RetCislo();
                 Abort = false;
                 this.str_app_all.rf_adresa = UInt64.Parse(adresa);
 
@@ -1486,7 +1486,7 @@ namespace OBNEFEN
 
         private void konfiguraceToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Form p = null;
+            Configuration p = null;
             bool spravce = false;
             try
             {
@@ -1494,8 +1494,8 @@ namespace OBNEFEN
                 spravce = TPasw.IsPaswSpravce(this.str_app_all.str_pasw_uroven.str_pasw.pasw, this.str_app_all.str_pasw_uroven.str_pasw.user);
 
                 p = new Configuration(cLanguage);
-                ((Configuration)p).SetSpravce(spravce);
-                ((Configuration)p).SetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
+                p.SetSpravce(spravce);
+                p.SetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
                 if (p.ShowDialog() == DialogResult.Cancel) { return;}
                 ValidaceCfgData(str_app_all.maindata, str_app_all.str_app_nahravat.nahravat_cfg, false, new IniFile(str_app_all.file_ini));
             }
@@ -1503,7 +1503,7 @@ namespace OBNEFEN
             {
                 if (p != null)
                 {
-                    ((Configuration)p).GetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
+                    p.GetFC(ref str_komory, ref xml, ref str_app_all, ref str_xml_record);
                     ValidaceCfgData(str_app_all.maindata, str_app_all.str_app_nahravat.nahravat_cfg, false, new IniFile(str_app_all.file_ini));
                     p.Dispose();
                 }
