@@ -158,7 +158,6 @@ namespace OBNEFEN
 		}
 		private CultureInfo[] getValidCultureInfo(string [] name_dirs){
 			if (name_dirs==null || name_dirs.Length ==0) return null;
-			CultureInfo[] infos = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
 			List<CultureInfo> validcinfo = new List<CultureInfo>();
 			foreach (string name_dir in name_dirs){
 				try{

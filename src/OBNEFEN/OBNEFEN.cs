@@ -78,8 +78,7 @@ namespace OBNEFEN
                 InitializeComponent();
 
                 cursor_bak = this.Cursor;
-                String nameFile = Moznosti.GetMainNameFile();
-                IniFile iniFile = new IniFile(nameFile);
+                IniFile iniFile = new IniFile(Moznosti.GetMainNameFile());
                 sekupeni_povelu = new System.Collections.ArrayList();
 
                 // xml and cLanguage must exist before InitStrAppAll below, because UpdateStrApp
@@ -98,7 +97,6 @@ namespace OBNEFEN
 
                 this.str_app_all.com_timeout = RetTimeout(int.Parse(iniFile.IniReadValue("COM", "COM_TIMEOUT", "1")));
                 max_doba = new DateTime(2017, 9, 11);
-                sekupeni_povelu = new System.Collections.ArrayList();
                 // Resets WakeUp before InitStrAppAll reads it, so every start uses the normal
                 // wake-up.
                 iniFile.IniWriteValue("COM", "WakeUp", "0");
@@ -188,8 +186,7 @@ namespace OBNEFEN
         {
             try
             {
-                String nameFile = Moznosti.GetMainNameFile();
-                IniFile iniFile = new IniFile(nameFile);
+                IniFile iniFile = new IniFile(Moznosti.GetMainNameFile());
                 if (probiha_komunikace) Stop();
                 String actLanguage = cLanguage.getCulturedef();
                 iniFile.IniWriteValue("Language", "actlanguage", actLanguage);
@@ -479,21 +476,15 @@ namespace OBNEFEN
         private byte[] ReadCfgDATA(int delka)
         {
             IniFile ini;
-            byte[] sret = null;
-            String def, konf_data;
             try
             {
                 ini = new IniFile(this.str_app_all.file_ini);
-                def = ini.IniReadValue("APP", "FILE_DATA_CFG", Knihovna.IMPL_CFG_DATA);
-                sret = Knihovna.getByteFromCfg(def, delka);
-                return sret;
+                return Knihovna.getByteFromCfg(ini.IniReadValue("APP", "FILE_DATA_CFG", Knihovna.IMPL_CFG_DATA), delka);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                konf_data = Knihovna.IMPL_CFG_DATA;
-                sret = Knihovna.getByteFromCfg(konf_data, Knihovna.IMPL_CFG_DATA.Length / 2);
-                return sret;
+                return Knihovna.getByteFromCfg(Knihovna.IMPL_CFG_DATA, Knihovna.IMPL_CFG_DATA.Length / 2);
             }
         }
 
@@ -632,9 +623,7 @@ namespace OBNEFEN
         /// </summary>
         private void SetAppDleUrovne(byte uroven)
         {
-            bool spravce = false;
-            spravce = TPasw.IsPaswSpravce(this.str_app_all.str_pasw_uroven.str_pasw.pasw, this.str_app_all.str_pasw_uroven.str_pasw.user);
-            konfiguraceToolStripMenuItem.Enabled = spravce;
+            konfiguraceToolStripMenuItem.Enabled = TPasw.IsPaswSpravce(this.str_app_all.str_pasw_uroven.str_pasw.pasw, this.str_app_all.str_pasw_uroven.str_pasw.user);
         }
 
         /// <summary>
@@ -667,7 +656,7 @@ namespace OBNEFEN
                 str.str_pasw_uroven.str_pasw.user = DlgHeslaProsta.GetUser();
 
 
-                TPasw pasw = new TPasw(str.file_pasw);
+                new TPasw(str.file_pasw);
                 TPasw.typ_dlg typ_d = TPasw.SearchUser(str.str_pasw_uroven.str_pasw.user, str.str_pasw_uroven.str_pasw.pasw, ref str.str_pasw_uroven.uroven, ref idx_uziv);
                 str.str_pasw_uroven.typ = typ_d;
                 switch (typ_d)
@@ -726,9 +715,7 @@ namespace OBNEFEN
 
         private void radaToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            String s;
-            s = "";
-            Knihovna.About(Application.ProductName + " ver:" + Knihovna.GetVerApp(Application.ProductName) + " " + s + "\nN.N." + '©' + (zkusebni_verze ? "\n" + cLanguage.getCultureString("Zkusebni_verze") + max_doba.ToLongDateString() : ""), MessageBoxButtons.OK,
+            Knihovna.About(Application.ProductName + " ver:" + Knihovna.GetVerApp(Application.ProductName) + " \nN.N." + '©' + (zkusebni_verze ? "\n" + cLanguage.getCultureString("Zkusebni_verze") + max_doba.ToLongDateString() : ""), MessageBoxButtons.OK,
                                    MessageBoxIcon.Asterisk);
         }
 

@@ -131,13 +131,11 @@ namespace main_units
 
                 for (int i = 0; i < newTable.Length; i++) newTable[i] = 0;
                 int array_meze = 0;
-                int j = 0;
                 byte[] jmeno = Encoding.UTF8.GetBytes(user);
                 pasw = HashPasw(user, pasw);
                 while ((array_meze < jmeno.Length) && (array_meze < delka_users)) {
-                    newTable[array_meze] = jmeno[j];
+                    newTable[array_meze] = jmeno[array_meze];
                     array_meze++;
-                    j++;
                 }
 
                 for (int i = delka_users, k = 0; (k < pasw.Length && (i < delka_users + delka_pasw) && i < newTable.Length - delka_uroven); i++, k++)
@@ -288,9 +286,6 @@ namespace main_units
                 fs = new FileStream(file, FileMode.Open);
                 fs.Read(table, 0, table.Length);
                 if (table.Length == 0) return typ_dlg.TYP_ERROR;
-
-                name = new char[delka_users];
-                pasw = new char[delka_pasw];
 
                 int polozka = 0, i = 0;
                 while (i < table.Length)
