@@ -88,7 +88,7 @@ namespace OBNEFEN.Tests
             ini.IniWriteValue("APP", "FILE_LOG", Log);
             ini.IniWriteValue("App", "NEW_FORMAT1", "1");
             new TPasw(Pasw);
-            TPasw.WriteAdd("admin", "tajne", 4);
+            TPasw.WriteAdd("admin", "tajne", (byte)TPasw.MASKA_REZIM.MASKA_REZIM_SERVIS);
             return ini;
         }
 

@@ -74,7 +74,7 @@ namespace OBNEFEN.Tests
             byte[] zaznam = new byte[51];
             Encoding.GetEncoding(28591).GetBytes("Václav").CopyTo(zaznam, 0);
             Encoding.ASCII.GetBytes("tajne").CopyTo(zaznam, 30);
-            zaznam[50] = 4;
+            zaznam[50] = (byte)TPasw.MASKA_REZIM.MASKA_REZIM_SERVIS;
             File.WriteAllBytes(Robot.Pasw, zaznam);
             string titul = null;
             new Robot().Login("Václav", "tajne", true)
