@@ -231,11 +231,11 @@ namespace Ralrefen
             return true;
         }
 
-        public bool WriteRecordsLogin(Knihovna.STR_XML_RECORD record, bool login)
+        public bool WriteRecordsLogin(Knihovna.STR_XML_RECORD record, bool logovat)
         {
             XmlDocument doc = new XmlDocument();
 
-            if (login == false) return true;
+            if (logovat == false) return true;
 
             try
             {
@@ -265,13 +265,13 @@ namespace Ralrefen
         /// zapsat  zaznam uc celniku nebo uc kodu
         /// </summary>
         /// <param name="record">data jednoho zaznamu</param>
-        ///  <param name="login">zapisovat </param>
+        ///  <param name="logovat">zapisovat </param>
         /// <returns>true/false</returns>
-        public bool WriteRecords(Knihovna.STR_XML_RECORD record,bool login,Knihovna.typ_dlg typ)
+        public bool WriteRecords(Knihovna.STR_XML_RECORD record,bool logovat,Knihovna.typ_dlg typ)
         {
             XmlDocument doc = new XmlDocument();
 
-            if (login == false) return true;
+            if (logovat == false) return true;
 
             try
             {
