@@ -213,11 +213,11 @@ namespace OBNEFEN
 		}
 		
 		public static void DisplayMessage(){
-			ResourceManager resMgsWoked = new ResourceManager("PrikladyZive74.Messages", typeof(CLanguage).Assembly);
+			ResourceManager resMgs = new ResourceManager("PrikladyZive74.Messages", typeof(CLanguage).Assembly);
 			CultureInfo current = CultureInfo.CurrentCulture;
 			CultureInfo en_US = new CultureInfo("en-US");
-			string msgcz = resMgsWoked.GetString("Msg1", current);
-			string msgen = resMgsWoked.GetString("Msg1", en_US);
+			string msgcz = resMgs.GetString("Msg1", current);
+			string msgen = resMgs.GetString("Msg1", en_US);
 			Console.WriteLine(msgcz);
 			Console.WriteLine(msgen);
 		}
